@@ -1,0 +1,22 @@
+using System;
+using System.Windows.Forms;
+
+namespace ExcelMaintTool
+{
+    /// <summary>
+    /// Programクラス
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// アプリケーションのメイン エントリ ポイント
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new FormMain());
+        }
+    }
+}
