@@ -482,7 +482,7 @@ namespace ExcelMaintTool
                                 if (m_CallbackListViewItems != null)
                                 {
                                     m_CallbackListViewItems.Invoke(EnumKind.Formulas, enumProceedMode,
-                                        new string[ELEMENT_NUMBER_FORMULAS] { lngTreated.ToString(), strProceedKind, sheet.Name.ToString(), strCell, strFormulaType, strFormula }
+                                        new string[ELEMENT_NUMBER_FORMULAS] { lngItems.ToString(), strProceedKind, sheet.Name.ToString(), strCell, strFormulaType, strFormula }
                                     );
                                 }
                             }
@@ -708,7 +708,7 @@ namespace ExcelMaintTool
                             if (m_CallbackListViewItems != null)
                             {
                                 m_CallbackListViewItems.Invoke(EnumKind.Named, enumProceedMode,
-                                    new string[ELEMENT_NUMBER_NAMED] { lngTreated.ToString(), strProceedKind, strDisplay, strName, strReferenceRange }
+                                    new string[ELEMENT_NUMBER_NAMED] { lngItems.ToString(), strProceedKind, strDisplay, strName, strReferenceRange }
                                 );
                             }
                         }
@@ -1392,7 +1392,7 @@ namespace ExcelMaintTool
                                 if (m_CallbackListViewItems != null)
                                 {
                                     m_CallbackListViewItems.Invoke(EnumKind.Validate, enumProceedMode,
-                                        new string[ELEMENT_NUMBER_VALIDATE] { lngTreated.ToString(), strProceedKind, strSheetName, strCell, strValidateType, strValidateOperation, strValidateFormulas1, strValidateFormulas2 }
+                                        new string[ELEMENT_NUMBER_VALIDATE] { lngItems.ToString(), strProceedKind, strSheetName, strCell, strValidateType, strValidateOperation, strValidateFormulas1, strValidateFormulas2 }
                                     );
                                 }
                             }
@@ -1692,7 +1692,7 @@ namespace ExcelMaintTool
                                             if (m_CallbackListViewItems != null)
                                             {
                                                 m_CallbackListViewItems.Invoke(EnumKind.Validate, enumProceedMode,
-                                                    new string[ELEMENT_NUMBER_VALIDATE] { lngTreated.ToString(), strProceedKind, strSheetName, strCell, strType, strOperation, strFormulas1, strFormulas2 }
+                                                    new string[ELEMENT_NUMBER_VALIDATE] { lngItems.ToString(), strProceedKind, strSheetName, strCell, strType, strOperation, strFormulas1, strFormulas2 }
                                                 );
                                             }
                                         }
