@@ -956,6 +956,8 @@ namespace ExcelMaintTool
             foreach (var itemCalcCell in calcCells)
             {
                 calcSheetId = (!string.IsNullOrEmpty(itemCalcCell.SheetId?.InnerText) && UInt32.TryParse(itemCalcCell.SheetId.InnerText, out uint calcSheetKey) == true) ? calcSheetKey : calcSheetId;
+                // 省略されたシートIDは直前のセルのものなので、直前のセルを削除しても変わらないよう明示する
+                itemCalcCell.SheetId = (int)calcSheetId;
 
                 if (calculationCellsDictionary.ContainsKey(calcSheetId))
                 {
