@@ -2,8 +2,9 @@
  * The main window. It owns one ExcelOperationClass, sets its four callbacks and offers the jobs:
  * opening, saving and closing a workbook, listing, removing and unhiding the items of the kind on
  * the selected tab, interrupting a run, saving the log and showing the version and license
- * dialogs. The callbacks come on a worker thread, so each one is marshalled onto the window's
- * thread; the window is disabled while a run goes and enabled again when it completes.
+ * dialogs. The callbacks come on a worker thread, so each one is invoked on the window's thread and
+ * the run waits for it, which keeps the window responsive to the interrupt button; the window is
+ * disabled while a run goes and enabled again when it completes.
  */
 using System;
 using System.Collections.Generic;
@@ -203,6 +204,9 @@ namespace ExcelMaintTool
             }
             listView.Items.Clear();
 
+            // 処理中は一覧の再描画を止める（処理終了コールバックで再開する）
+            listView.BeginUpdate();
+
             SetControlsEnabled(false);
 
             switch (enumKind)
@@ -236,7 +240,7 @@ namespace ExcelMaintTool
         /// </summary>
         private void ExcelOperation_Progress(ExcelOperationClass.EnumKind enumKind, ExcelOperationClass.EnumProceedMode enumProceedMode, long lngItems, long lngTreated)
         {
-            BeginInvoke((Action)(() => { lblProgress.Text = String.Format("進行状況： {0} / {1}", lngTreated, lngItems); }));
+            Invoke((Action)(() => { lblProgress.Text = String.Format("進行状況： {0} / {1}", lngTreated, lngItems); }));
         }
 
         /// <summary>
@@ -244,7 +248,7 @@ namespace ExcelMaintTool
         /// </summary>
         private void ExcelOperation_ListViewItems(ExcelOperationClass.EnumKind enumKind, ExcelOperationClass.EnumProceedMode enumProceedMode, string[] strItems)
         {
-            BeginInvoke((Action)(() => { m_ListViews[(int)enumKind].Items.Add(new ListViewItem(strItems)); }));
+            Invoke((Action)(() => { m_ListViews[(int)enumKind].Items.Add(new ListViewItem(strItems)); }));
         }
 
         /// <summary>
@@ -252,7 +256,7 @@ namespace ExcelMaintTool
         /// </summary>
         private void ExcelOperation_LogMessage(string strLogMessage)
         {
-            BeginInvoke((Action)(() => { AppendLog(strLogMessage); }));
+            Invoke((Action)(() => { AppendLog(strLogMessage); }));
         }
 
         /// <summary>
@@ -261,7 +265,11 @@ namespace ExcelMaintTool
         private void ExcelOperation_ProcessCompleted(ExcelOperationClass.EnumKind enumKind, ExcelOperationClass.EnumProceedMode enumProceedMode, string strRegularExpressions,
             ExcelOperationClass.EnumValidateMatchItem enumValidateMatchItem, List<int> listSelectedItem, ExcelOperationClass.EnumReturnCode enumReturnCode)
         {
-            BeginInvoke((Action)(() => { SetControlsEnabled(true); }));
+            Invoke((Action)(() =>
+            {
+                m_ListViews[(int)enumKind].EndUpdate();
+                SetControlsEnabled(true);
+            }));
         }
 
         /// <summary>
