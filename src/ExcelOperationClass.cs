@@ -324,7 +324,16 @@ namespace ExcelMaintTool
 
             m_TokenSource = new CancellationTokenSource();
             var token = m_TokenSource.Token;
-            await (m_Task = Task.Run(() => { TaskFormulas(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, listSelectedItem, isDisplayRemoveResult); }));
+            try
+            {
+                await (m_Task = Task.Run(() => { TaskFormulas(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, listSelectedItem, isDisplayRemoveResult); }));
+            }
+            catch (Exception e)
+            {
+                // 処理中の例外はログに出し、処理終了として扱う
+                m_CallbackLogMessage.Invoke(String.Format("[{0}] {1}", MSG_LOG_ERROR, e.Message));
+                m_ReTaskTerminated.Set();
+            }
             m_ReTaskTerminated.WaitOne();
             m_Task.Dispose();
             m_Task = null;
@@ -352,7 +361,16 @@ namespace ExcelMaintTool
 
             m_TokenSource = new CancellationTokenSource();
             var token = m_TokenSource.Token;
-            await (m_Task = Task.Run(() => { TaskNamed(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, listSelectedItem, isDisplayRemoveResult); }));
+            try
+            {
+                await (m_Task = Task.Run(() => { TaskNamed(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, listSelectedItem, isDisplayRemoveResult); }));
+            }
+            catch (Exception e)
+            {
+                // 処理中の例外はログに出し、処理終了として扱う
+                m_CallbackLogMessage.Invoke(String.Format("[{0}] {1}", MSG_LOG_ERROR, e.Message));
+                m_ReTaskTerminated.Set();
+            }
             m_ReTaskTerminated.WaitOne();
             m_Task.Dispose();
             m_Task = null;
@@ -380,7 +398,16 @@ namespace ExcelMaintTool
 
             m_TokenSource = new CancellationTokenSource();
             var token = m_TokenSource.Token;
-            await (m_Task = Task.Run(() => { TaskValidate(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, enumValidateMatchItem, listSelectedItem, isDisplayRemoveResult); }));
+            try
+            {
+                await (m_Task = Task.Run(() => { TaskValidate(token, m_ReTaskTerminated, enumProceedMode, strRegularExpressions, enumValidateMatchItem, listSelectedItem, isDisplayRemoveResult); }));
+            }
+            catch (Exception e)
+            {
+                // 処理中の例外はログに出し、処理終了として扱う
+                m_CallbackLogMessage.Invoke(String.Format("[{0}] {1}", MSG_LOG_ERROR, e.Message));
+                m_ReTaskTerminated.Set();
+            }
             m_ReTaskTerminated.WaitOne();
             m_Task.Dispose();
             m_Task = null;
@@ -411,6 +438,7 @@ namespace ExcelMaintTool
                 if (listSelectedItem == null)
                 {
                     m_CallbackLogMessage.Invoke(String.Format("[{0}] {1}", MSG_LOG_ERROR, MSG_LOG_INVALID_SELECTED_ITEM));
+                    resetEvent.Set();
                     return;
                 }
             }

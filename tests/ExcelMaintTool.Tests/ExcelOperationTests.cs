@@ -234,6 +234,12 @@ namespace ExcelMaintTool.Tests
                 runner.OnProgress = () => { Thread.Sleep(100); runner.Excel.Interrupt(); };
                 Assert.Single(runner.Formulas(EnumProceedMode.List, ""));
                 runner.OnProgress = null;
+
+                // a run that fails, or that has no selection to remove, still completes and leaves the next run free to start
+                runner.Formulas(EnumProceedMode.List, "(");
+                Assert.StartsWith("[Error]", runner.Log.Last());
+                runner.Run(excel => excel.HandleFormulas(EnumProceedMode.RemoveSelectedItems, "", null, true));
+                Assert.Equal("[Error] " + MSG_LOG_INVALID_SELECTED_ITEM, runner.Log.Last());
                 Assert.Equal(6, runner.Formulas(EnumProceedMode.List, "").Count);
             }
         }
