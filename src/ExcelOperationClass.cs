@@ -526,6 +526,7 @@ namespace ExcelMaintTool
                                 m_CallbackProgress.Invoke(EnumKind.Formulas, enumProceedMode, lngItems, lngTreated);
                                 try
                                 {
+                                    ExpandSharedFormulaDependentCells(cells, cells[i]);
                                     cells[i].CellFormula.Remove();
                                     cells[i].Remove();
                                     cells.Remove(cells[i]);
@@ -597,6 +598,7 @@ namespace ExcelMaintTool
                                 m_CallbackProgress.Invoke(EnumKind.Formulas, enumProceedMode, lngItems, lngTreated);
                                 try
                                 {
+                                    ExpandSharedFormulaDependentCells(cells, cells[i]);
                                     cells[i].CellFormula.Remove();
                                     cells[i].Remove();
                                     cells.Remove(cells[i]);
@@ -966,6 +968,22 @@ namespace ExcelMaintTool
             return dicMasterFormula;
         }
 
+        /// <summary>
+        /// 削除する共有数式マスターを共有しているセルに、通常の数式として自己数式を書く
+        /// </summary>
+        private void ExpandSharedFormulaDependentCells(List<Cell> cells, Cell masterCell)
+        {
+            var masterFormula = masterCell.CellFormula;
+            if (masterFormula.FormulaType?.Value != CellFormulaValues.Shared || masterFormula.SharedIndex == null || string.IsNullOrEmpty(masterFormula.Text) == true)
+            {
+                return;
+            }
+
+            foreach (var itemCell in cells.Where(e => e.CellFormula?.SharedIndex?.Value == masterFormula.SharedIndex.Value && string.IsNullOrEmpty(e.CellFormula.Text) == true))
+            {
+                itemCell.CellFormula = new CellFormula(GetSharedFormula(masterCell.CellReference, itemCell.CellReference, masterFormula.Text));
+            }
+        }
 
         /// <summary>
         /// チェーン辞書を作成する
@@ -1034,7 +1052,8 @@ namespace ExcelMaintTool
             m_relativeLocationColumn = cellRowColumnParticularCell.column - cellRowColumnMasterCell.column;
 
             MatchEvaluator matchEvalAction = new MatchEvaluator(CellFormatScrambler);
-            return Regex.Replace(strMasterFormula, @"[A-Za-z]+[0-9]+", matchEvalAction);
+            // 関数名・シート名は除き、$付きの列行もまとめて取得する
+            return Regex.Replace(strMasterFormula, @"(?<![A-Za-z0-9_.$])(\$?)([A-Za-z]+)(\$?)([0-9]+)(?![A-Za-z0-9_(!])", matchEvalAction);
         }
 
         /// <summary>
@@ -1047,21 +1066,23 @@ namespace ExcelMaintTool
 
             CellRowColumn cellRowColumn = new CellRowColumn();
 
-            strCell = match.Value;
+            strCell = match.Groups[2].Value + match.Groups[4].Value;
             if (CellA1FromatToRowColumn(strCell, cellRowColumn) == false)
             {
                 return FORMULAS_GET_SHARED_FORMULA_ERROR;
             }
 
-            cellRowColumn.row    += m_relativeLocationRow;
-            cellRowColumn.column += m_relativeLocationColumn;
+            // $付き（絶対参照）の列行はずらさない
+            cellRowColumn.row    += match.Groups[3].Value == "$" ? 0 : m_relativeLocationRow;
+            cellRowColumn.column += match.Groups[1].Value == "$" ? 0 : m_relativeLocationColumn;
 
             if (CellRowColumnToA1Format(cellRowColumn, ref strCellA1Format) == false)
             {
                 return FORMULAS_GET_SHARED_FORMULA_ERROR;
             }
 
-            return strCellA1Format;
+            // $を列と行の前に戻す
+            return match.Groups[1].Value + strCellA1Format.Insert(strCellA1Format.Length - cellRowColumn.row.ToString().Length, match.Groups[3].Value);
         }
 
         /// <summary>
@@ -1178,7 +1199,7 @@ namespace ExcelMaintTool
                 {
                     var externalReference = (spreadsheetDocument.WorkbookPart.Workbook.ExternalReferences).ChildElements[i] as ExternalReference;
                     var relationship      = relationshipById[externalReference.Id];
-                    var uri               = new Uri("/xl/" + relationship.TargetUri.ToString(), UriKind.Relative);
+                    var uri               = PackUriHelper.ResolvePartUri(spreadsheetDocument.WorkbookPart.Uri, relationship.TargetUri);
                     var uriTarget         = spreadsheetDocument.WorkbookPart.ExternalWorkbookParts.FirstOrDefault(e => e.Uri.Equals(uri)).ExternalRelationships.FirstOrDefault().Uri;
 
                     dicExternalBookUriIndex.Add(i + 1, uriTarget);
@@ -1193,7 +1214,6 @@ namespace ExcelMaintTool
         /// </summary>
         private string GetExternalBookUriFromIndex(string strTarget, Dictionary<int, Uri> dicExternalBookUriIndex)
         {
-            Match matchUri;
             int iIndex          = 0;
             Uri uriExtRefUri    = null;
             string strOriginal  = string.Empty;
@@ -1205,17 +1225,17 @@ namespace ExcelMaintTool
                 return string.Empty;
             }
 
-            matchUri = Regex.Match(strTarget, @".*\[([0-9]*)\](.*)(!.*)");
-            if (matchUri.Success == true)
+            // 式中の外部参照（[n]シート名!）をそれぞれ置き換える
+            strOriginal = Regex.Replace(strTarget, @"'?\[([0-9]+)\]([^!\[\]]*?)'?(!)", matchUri =>
             {
                 iIndex = int.Parse(matchUri.Groups[1].ToString());
                 if (dicExternalBookUriIndex.TryGetValue(iIndex, out uriExtRefUri) == false)
                 {
-                    return strOriginal;
+                    return matchUri.Value;
                 }
                 strUri = Regex.Replace(uriExtRefUri.OriginalString, @"([^/]+?)$", @"[$1]");
-                strOriginal = "'" + strUri + matchUri.Groups[2]?.ToString() + "'" + matchUri.Groups[3]?.ToString();
-            }
+                return "'" + strUri + matchUri.Groups[2]?.ToString() + "'" + matchUri.Groups[3]?.ToString();
+            });
 
             return strOriginal;
         }

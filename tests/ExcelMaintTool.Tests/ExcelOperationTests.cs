@@ -111,10 +111,10 @@ namespace ExcelMaintTool.Tests
 
                 Assert.All(rows, row => Assert.Equal(runner.Excel.GetFormulasColumns(), row.Length));
                 Assert.Equal(new[] {
-                    "一覧 Data B3 Shared A3*2",
-                    "一覧 Data B2 Normal A2*2",
+                    "一覧 Data C3 Shared $A3*LOG10(B$2)",
+                    "一覧 Data B2 Normal $A2*LOG10(A$2)",
                     "一覧 Data B1 Normal SUM(A1:A3)",
-                    "一覧 Calc C1 Normal 'file:///C:/books/[Other.xlsx]Sheet1'!$A$1",
+                    "一覧 Calc C1 Normal SUM('file:///C:/books/[Other.xlsx]Sheet1'!$A$1,'file:///C:/books/[Other.xlsx]Sheet1'!B2)",
                     "一覧 Calc B1 Normal TODAY()",
                     "一覧 Calc A1 Normal Data!A1+1" }, rows.Select(Runner.Text));
                 Assert.Equal(new[] { "TODAY()", "Data!A1+1" }, runner.Formulas(EnumProceedMode.List, "Data!A1|TODAY").Select(row => row[5]));
@@ -160,8 +160,9 @@ namespace ExcelMaintTool.Tests
         {
             using (Runner runner = new Runner(m_Path))
             {
-                Assert.Equal(new[] { "削除 Data B1 Normal SUM(A1:A3)", "削除 Calc B1 Normal TODAY()" },
-                    runner.Formulas(EnumProceedMode.RemoveRegularExpressions, "TODAY|SUM").Select(Runner.Text));
+                // removing the master of a shared formula leaves the cell that shares it its own formula
+                Assert.Equal(new[] { "削除 Data B2 Normal $A2*LOG10(A$2)", "削除 Data B1 Normal SUM(A1:A3)", "削除 Calc B1 Normal TODAY()" },
+                    runner.Formulas(EnumProceedMode.RemoveRegularExpressions, @"TODAY|SUM\(A|A\$2").Select(Runner.Text));
                 Assert.Empty(runner.Run(excel => excel.HandleNamed(EnumProceedMode.RemoveRegularExpressions, "REF", null, false)));
                 Assert.Equal(new[] { "削除 Data C2 整数 次の値の間 1 10" },
                     runner.Validate(EnumProceedMode.RemoveRegularExpressions, "10", EnumValidateMatchItem.Formulas2).Select(Runner.Text));
@@ -171,8 +172,10 @@ namespace ExcelMaintTool.Tests
 
             using (Runner runner = new Runner(m_Path))
             {
-                Assert.Equal(new[] { "A3*2", "A2*2", "'file:///C:/books/[Other.xlsx]Sheet1'!$A$1", "Data!A1+1" },
-                    runner.Formulas(EnumProceedMode.List, "").Select(row => row[5]));
+                Assert.Equal(new[] {
+                    "一覧 Data C3 Normal $A3*LOG10(B$2)",
+                    "一覧 Calc C1 Normal SUM('file:///C:/books/[Other.xlsx]Sheet1'!$A$1,'file:///C:/books/[Other.xlsx]Sheet1'!B2)",
+                    "一覧 Calc A1 Normal Data!A1+1" }, runner.Formulas(EnumProceedMode.List, "").Select(Runner.Text));
                 Assert.Equal(new[] { "Prices", "Hidden1" }, runner.Named(EnumProceedMode.List, "").Select(row => row[3]));
                 Assert.Equal(new[] { "D1", "C1" }, runner.Validate(EnumProceedMode.List, "", EnumValidateMatchItem.Formulas1).Select(row => row[3]));
             }
@@ -187,7 +190,7 @@ namespace ExcelMaintTool.Tests
                 using (Runner runner = new Runner(strPath))
                 {
                     Assert.Equal(new[] { "削除 Data B1 Normal SUM(A1:A3)", "削除 Calc B1 Normal TODAY()" },
-                        runner.Formulas(EnumProceedMode.RemoveRegularExpressions, "TODAY|SUM").Select(Runner.Text));
+                        runner.Formulas(EnumProceedMode.RemoveRegularExpressions, @"TODAY|SUM\(A").Select(Runner.Text));
                     Assert.Equal(new[] { "削除", "削除", "削除", "削除" }, runner.Formulas(EnumProceedMode.RemoveRegularExpressions, "").Select(row => row[1]));
                     Assert.Equal(EnumReturnCode.Success, runner.Excel.SaveExcelBook());
                 }
