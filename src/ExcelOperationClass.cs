@@ -89,7 +89,7 @@ namespace ExcelMaintTool
         public const string NAMED_REMOVE_SUCCESS                = "削除";
         public const string NAMED_REMOVE_ERROR                  = "失敗";
         public const string NAMED_DISPLAY_SHOW                  = "表示";
-        public const string NAMED_DISPLAY_HODE                  = "非表示";
+        public const string NAMED_DISPLAY_HIDE                  = "非表示";
 
         public const string VALIDATE_LIST_SUCCESS               = "一覧";
         public const string VALIDATE_REMOVE_SUCCESS             = "削除";
@@ -580,7 +580,7 @@ namespace ExcelMaintTool
                         else if (enumProceedMode == EnumProceedMode.RemoveSelectedItems)
                         {
                             strProceedKind = FORMULAS_REMOVE_SUCCESS;
-                            var firstFlg = false;
+                            var isSelectedItem = false;
                             if (listSelectedItem.Count() > 0)
                             {
                                 foreach (int item in listSelectedItem)
@@ -588,11 +588,11 @@ namespace ExcelMaintTool
 
                                     if (lngItems == item)
                                     {
-                                        firstFlg = true;
+                                        isSelectedItem = true;
                                     }
                                 }
                             }
-                            if (firstFlg == true)
+                            if (isSelectedItem == true)
                             {
                                 lngTreated++;
                                 m_CallbackProgress.Invoke(EnumKind.Formulas, enumProceedMode, lngItems, lngTreated);
@@ -723,7 +723,7 @@ namespace ExcelMaintTool
                         }
                         else
                         {
-                            strDisplay = NAMED_DISPLAY_HODE;
+                            strDisplay = NAMED_DISPLAY_HIDE;
                         }
                     }
 
@@ -766,7 +766,7 @@ namespace ExcelMaintTool
                     else if (enumProceedMode == EnumProceedMode.UnHiddenSelectedItems)
                     {
                         strProceedKind = NAMED_UNHIDDEN_SUCCESS;
-                        var firstFlg = false;
+                        var isSelectedItem = false;
                         if (listSelectedItem.Count() > 0)
                         {
                             foreach (int item in listSelectedItem)
@@ -774,11 +774,11 @@ namespace ExcelMaintTool
 
                                 if (lngItems == item)
                                 {
-                                    firstFlg = true;
+                                    isSelectedItem = true;
                                 }
                             }
                         }
-                        if (firstFlg == true)
+                        if (isSelectedItem == true)
                         {
                             lngTreated++;
                             m_CallbackProgress.Invoke(EnumKind.Named, enumProceedMode, lngItems, lngTreated);
@@ -832,7 +832,7 @@ namespace ExcelMaintTool
                     else if (enumProceedMode == EnumProceedMode.RemoveSelectedItems)
                     {
                         strProceedKind = NAMED_REMOVE_SUCCESS;
-                        var firstFlg = false;
+                        var isSelectedItem = false;
                         if (listSelectedItem.Count() > 0)
                         {
                             foreach (int item in listSelectedItem)
@@ -840,11 +840,11 @@ namespace ExcelMaintTool
 
                                 if (lngItems == item)
                                 {
-                                    firstFlg = true;
+                                    isSelectedItem = true;
                                 }
                             }
                         }
-                        if (firstFlg == true)
+                        if (isSelectedItem == true)
                         {
                             lngTreated++;
                             m_CallbackProgress.Invoke(EnumKind.Named, enumProceedMode, lngItems, lngTreated);
@@ -937,7 +937,7 @@ namespace ExcelMaintTool
         }
 
         /// <summary>
-        /// 机能拡張マスターの辞書を作成する
+        /// 共有数式マスターの辞書を作成する
         /// </summary>
         private Dictionary<uint, MasterFormulaAndCell> CreateSharedMasterFormulaDictionary(WorksheetPart worksheetPart)
         {
@@ -950,7 +950,7 @@ namespace ExcelMaintTool
                     continue;
                 }
 
-                // 機能拡張マスタ取得
+                // 共有数式マスター取得
                 if (itemCell.CellFormula.FormulaType != null && itemCell.CellFormula.FormulaType == CellFormulaValues.Shared)
                 {
                     if (itemCell.CellFormula?.SharedIndex != null)
@@ -1021,7 +1021,7 @@ namespace ExcelMaintTool
         }
 
         /// <summary>
-        /// 機能拡張マスターから自己数式を作成する
+        /// 共有数式マスターから自己数式を作成する
         /// </summary>
         private class CellRowColumn
         {
@@ -1036,14 +1036,14 @@ namespace ExcelMaintTool
             CellRowColumn cellRowColumnParticularCell  = new CellRowColumn();
             CellRowColumn cellRowColumnMasterCell      = new CellRowColumn();
 
-            // 機能拡張中身の式のセルを算出する
-            if (CellA1FromatToRowColumn(strMasterCell, cellRowColumnMasterCell) == false)
+            // 共有数式マスターの式のセルを算出する
+            if (CellA1FormatToRowColumn(strMasterCell, cellRowColumnMasterCell) == false)
             {
                 return string.Empty;
             }
 
             // 式のセルを算出する
-            if (CellA1FromatToRowColumn(strParticularCell, cellRowColumnParticularCell) == false)
+            if (CellA1FormatToRowColumn(strParticularCell, cellRowColumnParticularCell) == false)
             {
                 return string.Empty;
             }
@@ -1051,15 +1051,14 @@ namespace ExcelMaintTool
             m_relativeLocationRow    = cellRowColumnParticularCell.row    - cellRowColumnMasterCell.row;
             m_relativeLocationColumn = cellRowColumnParticularCell.column - cellRowColumnMasterCell.column;
 
-            MatchEvaluator matchEvalAction = new MatchEvaluator(CellFormatScrambler);
             // 関数名・シート名は除き、$付きの列行もまとめて取得する
-            return Regex.Replace(strMasterFormula, @"(?<![A-Za-z0-9_.$])(\$?)([A-Za-z]+)(\$?)([0-9]+)(?![A-Za-z0-9_(!])", matchEvalAction);
+            return Regex.Replace(strMasterFormula, @"(?<![A-Za-z0-9_.$])(\$?)([A-Za-z]+)(\$?)([0-9]+)(?![A-Za-z0-9_(!])", ShiftCellReference);
         }
 
         /// <summary>
-        /// 機能拡張中身の式のフォーマット変換
+        /// 共有数式マスターの式のセル参照を自己セルの位置にずらす
         /// </summary>
-        private string CellFormatScrambler(Match match)
+        private string ShiftCellReference(Match match)
         {
             string strCell = string.Empty;
             string strCellA1Format = string.Empty;
@@ -1067,7 +1066,7 @@ namespace ExcelMaintTool
             CellRowColumn cellRowColumn = new CellRowColumn();
 
             strCell = match.Groups[2].Value + match.Groups[4].Value;
-            if (CellA1FromatToRowColumn(strCell, cellRowColumn) == false)
+            if (CellA1FormatToRowColumn(strCell, cellRowColumn) == false)
             {
                 return FORMULAS_GET_SHARED_FORMULA_ERROR;
             }
@@ -1097,7 +1096,7 @@ namespace ExcelMaintTool
         /// <summary>
         /// A1形式を行列に変換
         /// </summary>
-        private bool CellA1FromatToRowColumn(string strCellA1Format, CellRowColumn cellRowColumn)
+        private bool CellA1FormatToRowColumn(string strCellA1Format, CellRowColumn cellRowColumn)
         {
             MatchCollection matchsA1FormatRow;
 
@@ -1481,7 +1480,7 @@ namespace ExcelMaintTool
                         else if (enumProceedMode == EnumProceedMode.RemoveSelectedItems)
                         {
                             strProceedKind = VALIDATE_REMOVE_SUCCESS;
-                            var firstFlg = false;
+                            var isSelectedItem = false;
                             if (listSelectedItem.Count() > 0)
                             {
                                 foreach (int item in listSelectedItem)
@@ -1489,11 +1488,11 @@ namespace ExcelMaintTool
 
                                     if (lngItems == item)
                                     {
-                                        firstFlg = true;
+                                        isSelectedItem = true;
                                     }
                                 }
                             }
-                            if (firstFlg == true)
+                            if (isSelectedItem == true)
                             {
                                 lngTreated++;
                                 m_CallbackProgress.Invoke(EnumKind.Validate, enumProceedMode, lngItems, lngTreated);
@@ -1556,15 +1555,15 @@ namespace ExcelMaintTool
 
                 for (int iExtensionsNo = extensions.Count - 1; iExtensionsNo >= 0; iExtensionsNo--)
                 {
-                    var extensionList = extensions[iExtensionsNo].Elements().ToList();
+                    var extensionElements = extensions[iExtensionsNo].Elements().ToList();
 
-                    for (int iExtensionNo = extensionList.Count - 1; iExtensionNo >= 0; iExtensionNo--)
+                    for (int iExtensionElementNo = extensionElements.Count - 1; iExtensionElementNo >= 0; iExtensionElementNo--)
                     {
                         // prefixが"x14"の場合のみターゲット
-                        if (extensionList[iExtensionNo].Prefix == "x14")
+                        if (extensionElements[iExtensionElementNo].Prefix == "x14")
                         {
                             // Office2010.Excel.DataValidationが入力規則要素
-                            var dataValidationList = extensionList[iExtensionNo].Elements<DocumentFormat.OpenXml.Office2010.Excel.DataValidation>().ToList();
+                            var dataValidationList = extensionElements[iExtensionElementNo].Elements<DocumentFormat.OpenXml.Office2010.Excel.DataValidation>().ToList();
                             for (int iDataValidationNo = dataValidationList.Count - 1; iDataValidationNo >= 0; iDataValidationNo--)
                             {
                                 string strOperation = string.Empty;
@@ -1781,7 +1780,7 @@ namespace ExcelMaintTool
                                     else if (enumProceedMode == EnumProceedMode.RemoveSelectedItems)
                                     {
                                         strProceedKind = VALIDATE_REMOVE_SUCCESS;
-                                        var firstFlg = false;
+                                        var isSelectedItem = false;
                                         if (listSelectedItem.Count() > 0)
                                         {
                                             foreach (int item in listSelectedItem)
@@ -1789,11 +1788,11 @@ namespace ExcelMaintTool
 
                                                 if (lngItems == item)
                                                 {
-                                                    firstFlg = true;
+                                                    isSelectedItem = true;
                                                 }
                                             }
                                         }
-                                        if (firstFlg == true)
+                                        if (isSelectedItem == true)
                                         {
                                             lngTreated++;
                                             m_CallbackProgress.Invoke(EnumKind.Validate, enumProceedMode, lngItems, lngTreated);
@@ -1832,8 +1831,8 @@ namespace ExcelMaintTool
                             // DataValidation要素なし
                             if (dataValidationList.Count == 0)
                             {
-                                extensionList[iExtensionNo].Remove();
-                                extensionList.Remove(extensionList[iExtensionNo]);
+                                extensionElements[iExtensionElementNo].Remove();
+                                extensionElements.Remove(extensionElements[iExtensionElementNo]);
                             }
                         }
 
@@ -1843,7 +1842,7 @@ namespace ExcelMaintTool
                         }
                     }
                     // WorksheetExtension要素なし
-                    if (extensionList.Count == 0)
+                    if (extensionElements.Count == 0)
                     {
                         extensions[iExtensionsNo].Remove();
                         extensions.Remove(extensions[iExtensionsNo]);
