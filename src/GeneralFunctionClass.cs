@@ -58,7 +58,7 @@ namespace ExcelMaintTool
             string strRetFullPathFileName = string.Empty;
 
             // 保存ファイルダイアログ作成
-            SaveFileDialog SaveFileDialog = new SaveFileDialog();
+            SaveFileDialog cSaveFileDialog = new SaveFileDialog();
 
             // 初期ファイル名を指定する
             if (string.IsNullOrEmpty(strFullPathFileName) == false)
@@ -66,42 +66,42 @@ namespace ExcelMaintTool
                 // The given path is split so that the dialog opens in its folder with its name
                 // filled in; for example C:\work\a.log gives the folder C:\work and the name
                 // a.log.
-                SaveFileDialog.FileName = Path.GetFileName(strFullPathFileName);
+                cSaveFileDialog.FileName = Path.GetFileName(strFullPathFileName);
             }
             else
             {
-                SaveFileDialog.FileName = "";
+                cSaveFileDialog.FileName = "";
             }
 
             // 初期フォルダを指定する
             if (string.IsNullOrEmpty(strFullPathFileName) == false)
             {
-                SaveFileDialog.InitialDirectory = Path.GetDirectoryName(strFullPathFileName);
+                cSaveFileDialog.InitialDirectory = Path.GetDirectoryName(strFullPathFileName);
             }
             else
             {
-                SaveFileDialog.InitialDirectory = @"C:\";
+                cSaveFileDialog.InitialDirectory = @"C:\";
             }
 
             // フィルタを指定する
-            SaveFileDialog.Filter = "ログファイル|*.log|すべてのファイル(*.*)|*.*";
+            cSaveFileDialog.Filter = "ログファイル|*.log|すべてのファイル(*.*)|*.*";
             // FilterIndex 2 preselects all files, so the .log filter is offered but not applied by
             // default.
-            SaveFileDialog.FilterIndex = 2;
-            SaveFileDialog.Title = "保存先を選択してください";
-            SaveFileDialog.RestoreDirectory = true;
-            SaveFileDialog.OverwritePrompt = true;          // 上書きの確認をする
-            SaveFileDialog.CheckPathExists = true;
+            cSaveFileDialog.FilterIndex = 2;
+            cSaveFileDialog.Title = "保存先を選択してください";
+            cSaveFileDialog.RestoreDirectory = true;
+            cSaveFileDialog.OverwritePrompt = true;          // 上書きの確認をする
+            cSaveFileDialog.CheckPathExists = true;
 
 
             // 保存ファイルダイアログ表示、OKボタンクリック後の処理
-            if (SaveFileDialog.ShowDialog() == DialogResult.OK)
+            if (cSaveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                strRetFullPathFileName = SaveFileDialog.FileName;
+                strRetFullPathFileName = cSaveFileDialog.FileName;
             }
 
             // ダイアログを閉じる
-            SaveFileDialog.Dispose();
+            cSaveFileDialog.Dispose();
 
             return strRetFullPathFileName;
         }
